@@ -271,7 +271,7 @@ namespace ralrelia.CustomWorldGenerator
                 return true;
             }
             // Don't replace multi-tile objects; just think of grass as a background object
-            if (WorldManager.manageWorld.allObjectSettings[ObjectId].isGrass)
+            if (ObjectId >= 0 && WorldManager.manageWorld.allObjectSettings[ObjectId].isGrass)
             {
                 return true;
             }
