@@ -291,7 +291,7 @@ namespace ralrelia.CustomWorldGenerator {
 				case Biome.NaturalQuarry: Ground = SoftRockyDirtTileTypeId; Objects = GenerateMap.generate.oreNodeObjects; break;
 				case Biome.WaryMuNest: Ground = DirtTileTypeId; Objects = GenerateMap.generate.aroundCassowaryNestObjects; break;
 				case Biome.BushDevilDen: Ground = HardRockyDirtTileTypeId; Objects = GenerateMap.generate.denWallObjects; break;
-				default: Ground = DirtTileTypeId; Objects = GenerateMap.generate.boneObjects; break;
+				default: Ground = DirtTileTypeId; Objects = GenerateMap.generate.boneObjects; break;  //DiggoDen
 			}
 
 			bool Ocean = TileBiome == Biome.WarmOcean || TileBiome == Biome.ColdOcean;

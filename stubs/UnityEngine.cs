@@ -253,7 +253,6 @@ namespace UnityEngine {
     }
 
     public enum KeyCode {
-        None,
         LeftAlt,
         RightAlt
     }
