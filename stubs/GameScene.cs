@@ -23,10 +23,11 @@ public static class GameScene {
         foreach (GameObject obj in LaidOut) {
             Object.Destroy(obj);
         }
+        TileObjectSettings[] settings = Enumerable.Range(0, 300).Select(Settings).ToArray();
         WorldManager.manageWorld = new WorldManager {
-            allObjectSettings = Enumerable.Range(0, 300).Select(Settings).ToArray(),
+            allObjectSettings = settings,
             allObjects = Enumerable.Range(0, 300).Select(id => new TileObject {
-                Settings = Settings(id),
+                Settings = settings[id],
                 tileObjectGrowthStages = TreeIds.Contains(id) ? new TileObjectGrowthStages { objectStages = new GameObject[3] } : null
             }).ToArray(),
             spawnPos = new GameObject("Spawn Pos").transform
