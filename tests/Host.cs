@@ -26,6 +26,9 @@ static class Host {
         EngineLoop.RunFrame();
     }
 
+    /// <summary>Where the plug-in keeps the generator's name in the current save slot.</summary>
+    public static string GeneratorNameFile => Path.Combine(SaveLoad.saveOrLoad.saveSlot(), "WorldGeneratorName.txt");
+
     public static string NewFolder() => Directory.CreateTempSubdirectory("cwg-tests-").FullName;
 
     /// <summary>In game, then logged out into a freshly laid out game and main menu.</summary>

@@ -37,7 +37,7 @@ public class MenuScreenTests : IDisposable {
     private static string SavedGeneratorName() {
         GameScene.CharacterCreator.saveCharSetUp();
         SaveLoad.saveOrLoad.saveOverFrames();
-        return File.ReadAllText(Path.Combine(SaveLoad.saveOrLoad.saveSlot(), "WorldGeneratorName.txt"));
+        return File.ReadAllText(Host.GeneratorNameFile);
     }
 
     private static void AssertGenerated(string Name, int SeedValue) {
@@ -158,7 +158,7 @@ public class MenuScreenTests : IDisposable {
         Assert.Same(Chosen.TileTypeMap, WorldManager.manageWorld.tileTypeMap);
         Assert.Equal(77, GenerateMap.generate.seed);
         SaveLoad.saveOrLoad.saveOverFrames();
-        Assert.Equal("test", File.ReadAllText(Path.Combine(SaveLoad.saveOrLoad.saveSlot(), "WorldGeneratorName.txt")));
+        Assert.Equal("test", File.ReadAllText(Host.GeneratorNameFile));
     }
 
     [Fact]
@@ -197,7 +197,7 @@ public class MenuScreenTests : IDisposable {
         GameScene.LayOutMainMenu();
         EngineLoop.RunFrame();
         SaveLoad.saveOrLoad.saveOverFrames();
-        Assert.False(File.Exists(Path.Combine(SaveLoad.saveOrLoad.saveSlot(), "WorldGeneratorName.txt")));
+        Assert.False(File.Exists(Host.GeneratorNameFile));
         Assert.Equal("vanilla", SavedGeneratorName());
         Plugin.AssignGenerator("test");
         NetworkMapSharer.share.DeserializeSyncVars(new NetworkReader(), false);

@@ -77,7 +77,7 @@ public class PluginTests {
 
     [Fact]
     public void SaveSlotKeepsTheGeneratorName() {
-        string NameFile = Path.Combine(SaveLoad.saveOrLoad.saveSlot(), "WorldGeneratorName.txt");
+        string NameFile = Host.GeneratorNameFile;
         SaveLoad.saveOrLoad.saveOverFrames();
         Assert.False(File.Exists(NameFile));
 
