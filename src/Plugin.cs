@@ -483,23 +483,23 @@ namespace ralrelia.CustomWorldGenerator {
 
 		//generate a new seed, or bring back the previous one while the configured key is held
 		private static void HandleGenerateRandomSeed() {
-			Int32 Previous;
+			int NewSeed;
 
 			//alternate state management
 			if(Input.GetKey(UsePreviousRandomSeedKey)) {
 				// PreviousRandomSeed is not overwritten here, so holding the key repeatedly keeps
 				// returning the same seed.
-				Previous = PreviousRandomSeed;
+				NewSeed = PreviousRandomSeed;
 			} else {
 				//save the current seed, so holding the key can provide it back
 				PreviousRandomSeed = int.Parse(CurrentSeedValueText.text);
 
 				// Next() never returns a negative value. Two clicks within the same tick count get
 				// the same seed.
-				Previous = new System.Random(Environment.TickCount).Next();
+				NewSeed = new System.Random(Environment.TickCount).Next();
 			}
 
-			CurrentSeedValueText.text = Previous.ToString();
+			CurrentSeedValueText.text = NewSeed.ToString();
 
 			SetAndExecuteGenerator();
 		}
