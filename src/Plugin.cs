@@ -227,14 +227,14 @@ namespace ralrelia.CustomWorldGenerator {
 			//because the worldgen assetbundle is embedded as a resource, need this to extract it, and then it gets loaded
 			
 			//first need to find the matching one among all the resources available
-			Assembly CallingAssembly = Assembly.GetExecutingAssembly();
+			Assembly ExecutingAssembly = Assembly.GetExecutingAssembly();
 			// Takes the first resource whose name merely contains Name. If none matches,
 			// ResourceName is null and GetManifestResourceStream throws.
-			string ResourceName = CallingAssembly.GetManifestResourceNames().ToList().Find(delegate (string CurrentResource) {
+			string ResourceName = ExecutingAssembly.GetManifestResourceNames().ToList().Find(delegate (string CurrentResource) {
 				return CurrentResource.Contains(Name);
 			});
 
-			return AssetBundle.LoadFromStream(CallingAssembly.GetManifestResourceStream(ResourceName));
+			return AssetBundle.LoadFromStream(ExecutingAssembly.GetManifestResourceStream(ResourceName));
 		}
 
 		public static void LoadGui() {
