@@ -453,8 +453,7 @@ namespace ralrelia.CustomWorldGenerator {
 			// Surrounding spaces are ignored, so " 42 " counts as a number. Values outside int
 			// range, such as 3000000000, fail TryParse and disable the button.
 			NewText = NewText.Trim();
-			int ParsedSeed;
-			GenerateSeedFromNumberButton.SetState(int.TryParse(NewText, out ParsedSeed));
+			GenerateSeedFromNumberButton.SetState(int.TryParse(NewText, out _));
 			GenerateRandomSeedButton.SetState(NewText == "");
 			CurrentEnteredSeedValue = NewText;
 		}
